@@ -1,5 +1,3 @@
-using CustomControlLibrary;
-
 using Domain.SystemSetting;
 
 using Prism.Common.Event;

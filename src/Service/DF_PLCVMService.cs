@@ -1,6 +1,4 @@
 using BYHXLog;
-using ContrLib.Controls.ControlLib;
-using ContrLib.Controls.ControlLib.PrintCeil;
 using Prism.Common;
 using Prism.Common.Event;
 using Prism.Common.Log;
@@ -13,14 +11,11 @@ using Prism.Ioc;
 using System;
 using System.Threading.Tasks;
 using System.Windows;
-using WAF_OnePass.Applications;
 using WAF_OnePass.Applications.Controllers;
-using WAF_OnePass.Applications.Helpers;
 using WAF_OnePass.Applications.Services;
 using WAF_OnePass.Domain;
 using WAF_OnePass.Domain.CInterface;
 using WAF_OnePass.Domain.CoreStructs;
-using WAF_OnePass.Domain.PLCService;
 
 namespace Prism.PLC.Service
 {

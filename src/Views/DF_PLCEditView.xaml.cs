@@ -9,7 +9,8 @@ namespace Prism.PLC.Views
     public partial class DF_PLCEditView : UserControl
     {
         /// <summary>
-        /// Holds no content of its own.
+        /// Shows DF_PLCEditViewModel, its DataContext set in the XAML: the parameters, the alarm
+        /// records, and the connect and clear-alarm buttons.
         /// </summary>
         public DF_PLCEditView()
         {

@@ -10,7 +10,7 @@ namespace Prism.PLC.Views
     {
 
         /// <summary>
-        /// Has no content and no handlers.
+        /// Shows DF_PLCStatusViewModel.UIContent; the view model is its DataContext, set in the XAML.
         /// </summary>
         public DF_PLCStatusView()
         {
