@@ -126,25 +126,25 @@ namespace Prism.PLC.Service
         {
             if (PLCCoreService.Instance.PlatformStarted)
             {
-                // Reentry guard: a speed event arriving while a switch is in progress is dropped.
-                if (isUVLampOpened)
-                {
-                    return;
-                }
-                isUVLampOpened = true;
-
                 var uVOnSpeed = _ContainerProvider.Resolve<PrintModeService>().ActivePrintMode.UVOnSpeed;
                 // At or above the print mode's UVOnSpeed the lamp opens, e.g. speed 20 with
-                // threshold 20 opens it.
+                // threshold 20 opens it; a switch is sent only when the recorded state changes.
                 if (speed >= uVOnSpeed)
                 {
-                    PLCCoreService.Instance.OpenUVLamp();
+                    if (!isUVLampOpened)
+                    {
+                        PLCCoreService.Instance.OpenUVLamp();
+                    }
+                    isUVLampOpened = true;
                 }
                 else
                 {
-                    PLCCoreService.Instance.CloseUVLamp();
+                    if (isUVLampOpened)
+                    {
+                        PLCCoreService.Instance.CloseUVLamp();
+                    }
+                    isUVLampOpened = false;
                 }
-                isUVLampOpened = false;
             }
         }
 

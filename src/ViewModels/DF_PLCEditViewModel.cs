@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 
 using Prism.Commands;
+using Prism.Common.Log;
 using Prism.Common.PLCService.PLCCore;
 using Prism.Common.PLCService.PLCCore.Model;
 using Prism.Mvvm;
@@ -54,7 +55,7 @@ namespace Prism.PLC.ViewModels
 
         private void Init()
         {
-            // Any failure is swallowed, which leaves UIContent null and the view empty.
+            // A failure is logged and leaves UIContent null and the view empty.
             try
             {
                 PLCParamService.InitAlarmRecords(PLCAlarm);
@@ -62,7 +63,10 @@ namespace Prism.PLC.ViewModels
                 UIContent = PLCParamService.GetPLCUIByParams(
                     Common.PLCService.PLCVMService.Singleton.PLCConfigParams);
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                LogManager.PLCLogger.LogWarn(ex.ToString());
+            }
         }
 
         private void ClearAlarm()

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 
 using Prism.Commands;
+using Prism.Common.Log;
 using Prism.Common.PLCService.PLCCore;
 using Prism.Mvvm;
 
@@ -33,7 +34,8 @@ namespace Prism.PLC.ViewModels
         }
 
         /// <summary>
-        /// Any failure leaves UIContent null; the content is built once, in the constructor.
+        /// A failure is logged and leaves UIContent null; the content is built once, in the
+        /// constructor.
         /// </summary>
         private void Init()
         {
@@ -42,7 +44,10 @@ namespace Prism.PLC.ViewModels
                 UIContent = PLCParamService.GetPLCUIByParams(
                     Common.PLCService.PLCVMService.Singleton.PLCStatusParams);
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                LogManager.PLCLogger.LogWarn(ex.ToString());
+            }
         }
 
         private void Loaded()
