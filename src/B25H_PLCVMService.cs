@@ -328,10 +328,10 @@ namespace Prism.PLC
         /// Saves the address and port of each successful connection to the app settings, so they
         /// are reused next time.
         /// </summary>
-        private void Service_OnConnected(string arg1, int arg2)
+        private void Service_OnConnected(string ip, int port)
         {
-            AppSetting.Instance.SiemensPLC.Ip = arg1;
-            AppSetting.Instance.SiemensPLC.Port = arg2;
+            AppSetting.Instance.SiemensPLC.Ip = ip;
+            AppSetting.Instance.SiemensPLC.Port = port;
             AppSetting.Save();
         }
 
