@@ -75,7 +75,7 @@ namespace Prism.PLC.Views
                         if (pay.DataArray is bool[])
                         {
                             bool[] dataArray = (bool[])pay.DataArray;
-                            showStatus.DataArray = (bool[])pay.DataArray;
+                            showStatus.DataArray = dataArray;
                             for (int i = 0; i < dataArray.Length; i++)
                             {
                                 if (dataArray[i])
